@@ -42,6 +42,7 @@ namespace RPSServicePack
                     RPSInstalledPath = registryinformation.GetValue("RPSPath").ToString();
                     RPSRAMVPath = RPSInstalledPath + "\\RAMV\\Bin";
                     RPSVersion = registryinformation.GetValue("VERSION").ToString();
+                    registryinformation.Close();
                 }
                 if (!string.IsNullOrEmpty(RPSVersion)) 
                     lblRPSVER.Text = RPSVersion;
@@ -73,15 +74,15 @@ namespace RPSServicePack
                 Version currentVersion = new Version(RPSVersion);
                 
 
-                // Rejects majors below 6 and any 6.x with minor 5 or more. "6.04" parses to Minor
-                // 4 and passes.
+                // Rejects majors other than 6 and any 6.x with minor 5 or more. "6.04" parses to
+                // Minor 4 and passes.
                 if (currentVersion.Major < 6)
                 {
                     MessageBox.Show(new Form() { TopMost = true }, "Service Pack does not support this version of RPS and will not be installed.", "RPS 6.00 - 6.04 Service Pack", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     this.Close();
                     return;
                 }
-                if (currentVersion.Major == 6 && currentVersion.Minor >= 5)
+                if (currentVersion.Major > 6 || currentVersion.Minor >= 5)
                 {
                     MessageBox.Show(new Form() { TopMost = true }, "Service Pack does not support this version of RPS and will not be installed.", "RPS 6.00 - 6.04 Service Pack", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     this.Close();
@@ -135,6 +136,7 @@ namespace RPSServicePack
                             try
                             {
                                 pro.Kill();
+                                pro.WaitForExit();
                             }
                             catch
                             {
@@ -277,8 +279,9 @@ namespace RPSServicePack
                 log = log + DateTime.Now.ToString() + " : RPS Single Instance Service Pack V" + Application.ProductVersion + " :Installed Successfully.";
                 log = log + Environment.NewLine + "Note: RPS application repair and upgrade will remove the single instance service pack but log information will not be added.";
                 log = log + Environment.NewLine;
-                // AppendAllText creates the log file if it is absent. The Logs folder must already
-                // exist.
+                // AppendAllText creates the log file if it is absent, and the Logs folder is made
+                // first if it is missing.
+                Directory.CreateDirectory(path);
                 File.AppendAllText(path + "\\RPSInstallation.Log", log);
                 this.Close();
                 

@@ -119,6 +119,7 @@ namespace RPSServicePack.Tests
         [TestCase(null, 700 * 1024, "RPS application is not installed on this PC.")]
         [TestCase("5.99", 700 * 1024, Unsupported)]
         [TestCase("6.05", 700 * 1024, Unsupported)]
+        [TestCase("7.00", 700 * 1024, Unsupported)]
         [TestCase("6", 700 * 1024, Problem)]
         [TestCase("6.00", -1, Problem)]
         [TestCase("6.00", 0, Problem)]
