@@ -76,13 +76,13 @@ namespace RPSServicePack
 
                 // Rejects majors other than 6 and any 6.x with minor 5 or more. "6.04" parses to
                 // Minor 4 and passes.
-                if (currentVersion.Major < 6)
+                if (currentVersion.Major != 6)
                 {
                     MessageBox.Show(new Form() { TopMost = true }, "Service Pack does not support this version of RPS and will not be installed.", "RPS 6.00 - 6.04 Service Pack", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     this.Close();
                     return;
                 }
-                if (currentVersion.Major > 6 || currentVersion.Minor >= 5)
+                if (currentVersion.Major == 6 && currentVersion.Minor >= 5)
                 {
                     MessageBox.Show(new Form() { TopMost = true }, "Service Pack does not support this version of RPS and will not be installed.", "RPS 6.00 - 6.04 Service Pack", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     this.Close();
