@@ -92,8 +92,7 @@ namespace RPSServicePack
                 {
                     if (System.IO.File.Exists(RPSRAMVPath + "\\RAMVMain.exe"))
                     {
-                        long filesize = 0;
-                        filesize = (new System.IO.FileInfo(RPSRAMVPath + "\\RAMVMain.exe").Length);
+                        long filesize = new System.IO.FileInfo(RPSRAMVPath + "\\RAMVMain.exe").Length;
                         if (filesize == 0)
                         {
                             MessageBox.Show(new Form() { TopMost = true }, "Problem occurred while installing Service Pack. If problem persist contact Technical Support", "RPS 6.00 - 6.04 Service Pack", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -247,8 +246,7 @@ namespace RPSServicePack
                         wstream.WriteByte((byte)myStream.ReadByte());
 
                     wstream.Close();
-                    long filesize = 0;
-                    filesize = (new System.IO.FileInfo(RPSRAMVPath + "\\RAMVMain.exe").Length);
+                    long filesize = new System.IO.FileInfo(RPSRAMVPath + "\\RAMVMain.exe").Length;
                     // An empty result counts as failure and triggers the full restore below.
                     if (filesize == 0)
                     {
